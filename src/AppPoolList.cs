@@ -159,9 +159,9 @@ namespace ValviRix
 
                     //HACK: EnumDyn.COM gives us "username", but IIS7-WMI gives us "identity".
                     if (username != null){
-                        // An Identity value, when present, is replaced by the WAMUserName; an
-                        // empty Identity stays empty even when a username exists.
-                        if (pool.Identity != ""){
+                        // The WAMUserName fills an empty Identity; an Identity value, when
+                        // present, is kept.
+                        if (pool.Identity == ""){
                             pool.Identity = username;
                         }
                     }else if (pool.Identity == ""){

@@ -199,8 +199,8 @@ namespace ValviRix
             // set.
             if (this.OptionQuiet)
             {
-                // Called directly because setting SelectedIndex in code does not reach this
-                // handler, and the physical folder must be derived before Create runs.
+                // Setting SelectedIndex above already derived the physical folder; the direct call
+                // makes sure it is in place before Create runs.
                 this.comboWebsite_SelectedIndexChanged(null, null);
 
                 //Create default AppPools
@@ -941,9 +941,10 @@ namespace ValviRix
                         // Index order matches because the combo was filled from the same sorted
                         // list in the same order.
                         String[] strings = this.ListOfWebsites.Values[idx];
-                        // Site root joined with the virtual directory name. For example,
-                        // "C:\inetpub\wwwroot" and "zentavio" give "C:\inetpub\wwwroot\zentavio".
-                        this.StrLastSetRealFolderText = Path.Combine(strings[1], this.txtVDirName.Text);
+                        // Site root joined with the virtual directory name, less its leading
+                        // slash. For example, "C:\inetpub\wwwroot" and "/zentavio" give
+                        // "C:\inetpub\wwwroot\zentavio".
+                        this.StrLastSetRealFolderText = Path.Combine(strings[1], this.txtVDirName.Text.TrimStart(new char[] { '/', '\\' }));
                         this.txtRealFolder.Text = this.StrLastSetRealFolderText;
                     }
                     catch(Exception)
@@ -1043,6 +1044,7 @@ namespace ValviRix
             this.comboWebsite.Name = "comboWebsite";
             this.comboWebsite.Size = new System.Drawing.Size(200, 21);
             this.comboWebsite.TabIndex = 1;
+            this.comboWebsite.SelectedIndexChanged += new System.EventHandler(this.comboWebsite_SelectedIndexChanged);
             // 
             // TextBoxMessages
             // 
@@ -1113,6 +1115,7 @@ namespace ValviRix
             this.txtVDirName.Name = "txtVDirName";
             this.txtVDirName.Size = new System.Drawing.Size(127, 20);
             this.txtVDirName.TabIndex = 3;
+            this.txtVDirName.Validated += new System.EventHandler(this.txtVDirName_Validated);
             // 
             // chkRootDir
             // 

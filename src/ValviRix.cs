@@ -129,10 +129,9 @@ namespace ValviRix
                             // defer switches; a bare "/EXEC" runs just the queued lines.
                             foreach (string arg in arrayOfArgs)
                             {
-                                // Case-sensitive, unlike the upper-case tests in the scan above,
-                                // so "/exec" counts as a real argument here and Execute is called
-                                // with it.
-                                if ((0 != arg.CompareTo(@"/DEFER")) && (0 != arg.CompareTo(@"/RESET")) && (0 != arg.CompareTo(@"/EXEC")))
+                                // Upper-cased, as in the scan above, so "/exec" is a defer
+                                // switch here too.
+                                if ((0 != arg.ToUpper().CompareTo(@"/DEFER")) && (0 != arg.ToUpper().CompareTo(@"/RESET")) && (0 != arg.ToUpper().CompareTo(@"/EXEC")))
                                 {
                                     Trace.WriteLine(String.Format("{0}ValviRix: Defer finally executing \"{1}\".", '\n', System.Environment.CommandLine));
                                     ret = Execute(arrayOfArgs);
@@ -348,7 +347,12 @@ namespace ValviRix
                         // If another argument is present, it is the name of the physical directory to create
                         if (i + 1 < arrayOfArgs.Length)
                         {
-                            eMainForm.SetRealFolder(System.IO.Path.GetFullPath(arrayOfArgs[++i].Trim('"')));
+                            // An empty value leaves the physical folder to be derived from the site.
+                            string strPDir = arrayOfArgs[++i].Trim('"');
+                            if (strPDir != "")
+                            {
+                                eMainForm.SetRealFolder(System.IO.Path.GetFullPath(strPDir));
+                            }
                         }
                         else
                         {
