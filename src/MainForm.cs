@@ -775,9 +775,10 @@ namespace ValviRix
         {
             try
             {
-                this.ComboAppPool.Items.Clear();
-
                 this.ListOfAppPools = new AppPoolList(AppInfo.ServerName, OptionTrace);
+
+                // Cleared only once the pools are read, so a failure keeps the isolation modes.
+                this.ComboAppPool.Items.Clear();
 
                 AppPool selectedPool = null;
 

@@ -97,6 +97,21 @@ namespace ValviRix.Tests
         }
 
         [Fact]
+        public void WithNoPoolListTheDirectoryTakesTheIsolationMode()
+        {
+            XDocument metaBase = XDocument.Load(machine.MetaBase);
+            metaBase.Descendants("Key").Single(k => (string)k.Attribute("Name") == "AppPools").Remove();
+            metaBase.Save(machine.MetaBase);
+
+            string output = machine.Run("/NOPROMPT", "/VDIR", "NoPools", "/PDIR", machine.Root, "/DIR", machine.IsapiFolder);
+
+            Assert.Contains("WARNING: Could not list application pools on this server", output);
+            XElement vdir = machine.Key("W3SVC/1/ROOT/NoPools");
+            Assert.Equal(new[] { "1" }, Machine.Values(vdir, "AppIsolated"));
+            Assert.Empty(Machine.Values(vdir, "AppPoolId"));
+        }
+
+        [Fact]
         public void QueuedLinesRunOnceExecIsGivenInAnyCase()
         {
             string queue = Path.Combine(machine.Root, "ValviRix-Temp.txt");
