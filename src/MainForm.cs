@@ -980,6 +980,8 @@ namespace ValviRix
                     this.ComboAppPool_Init(newAppPoolForm.ListOfSelectedAppPoolNames.Count > 0 ?
                         newAppPoolForm.ListOfSelectedAppPoolNames[0] : "", false);
                 }
+                // A dialog shown with ShowDialog is not disposed when it closes.
+                newAppPoolForm.Dispose();
             }
         }
 

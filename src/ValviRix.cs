@@ -384,8 +384,8 @@ namespace ValviRix
                                 strVDirPathSetFilePath = arrayOfArgs[++i].Trim('"');
                             }
 
-                            // get rid of the leading slash
-                            if (strVDirPath[0] == '\\' || strVDirPath[0] == '/')
+                            // get rid of the leading slash; an empty URL path keeps the computed name
+                            if (strVDirPath != "" && (strVDirPath[0] == '\\' || strVDirPath[0] == '/'))
                             {
                                 // Only a URL path with a leading slash sets strVDir; otherwise the
                                 // name is computed from the runtime folder below.
