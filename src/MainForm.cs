@@ -402,7 +402,7 @@ namespace ValviRix
                 }
                 else
                 {
-                    string strFullPathToIsapiDir = "";
+                    string strFullPathToIsapiDll = "";
                     string strFullPathToZENTAVIOMonDllFilename = "";
 
                     // The folder and DLL checks apply only when creating. A delete needs only the
@@ -442,24 +442,24 @@ namespace ValviRix
                             }
                         }
 
-                        strFullPathToIsapiDir = txtZENTAVIOProgramPath.Text.Trim();
+                        strFullPathToIsapiDll = txtZENTAVIOProgramPath.Text.Trim();
                         
                         // A trailing backslash or an existing directory means a folder was given,
                         // so the DLL name is appended. Any other text is taken as the full DLL
                         // path.
-                        if(strFullPathToIsapiDir.EndsWith("\\"))
+                        if(strFullPathToIsapiDll.EndsWith("\\"))
                         {
-                            strFullPathToIsapiDir = Path.Combine(strFullPathToIsapiDir, "ZENTAVIOIsapi.dll");
+                            strFullPathToIsapiDll = Path.Combine(strFullPathToIsapiDll, "ZENTAVIOIsapi.dll");
                         }
                         else
                         {
-                            if (Directory.Exists(strFullPathToIsapiDir))
+                            if (Directory.Exists(strFullPathToIsapiDll))
                             {
-                                strFullPathToIsapiDir = Path.Combine(strFullPathToIsapiDir, "ZENTAVIOIsapi.dll");
+                                strFullPathToIsapiDll = Path.Combine(strFullPathToIsapiDll, "ZENTAVIOIsapi.dll");
                             }
                         }
 
-                        if (!File.Exists(strFullPathToIsapiDir))
+                        if (!File.Exists(strFullPathToIsapiDll))
                         {
                             // A missing DLL is accepted without any prompt only when developer
                             // mode and quiet mode are both set.
@@ -468,7 +468,7 @@ namespace ValviRix
                                 if (!OptionNeverPrompt)
                                 {
                                     OptionQuiet = false;
-                                    string strMsg = "The file named \"" + strFullPathToIsapiDir + "\" cannot be accessed.  Use it anyway?";
+                                    string strMsg = "The file named \"" + strFullPathToIsapiDll + "\" cannot be accessed.  Use it anyway?";
                                     DialogResult dr = MessageBox.Show(this, strMsg, "Xcentrisity ZENTAVIO 12 Configuration", MessageBoxButtons.YesNo, MessageBoxIcon.Question, MessageBoxDefaultButton.Button1);
 
                                     if (dr == DialogResult.No)
@@ -479,7 +479,7 @@ namespace ValviRix
                                 }
                                 else
                                 {
-                                    throw new Exception(String.Format("The file named \"" + strFullPathToIsapiDir + "\" cannot be accessed."));
+                                    throw new Exception(String.Format("The file named \"" + strFullPathToIsapiDll + "\" cannot be accessed."));
                                 }
                             }
                         }
@@ -487,7 +487,7 @@ namespace ValviRix
                         if (chkCodewatch.Checked == true)
                         {
                             // bismon.dll
-                            strFullPathToZENTAVIOMonDllFilename = Path.GetDirectoryName(strFullPathToIsapiDir);
+                            strFullPathToZENTAVIOMonDllFilename = Path.GetDirectoryName(strFullPathToIsapiDll);
                             strFullPathToZENTAVIOMonDllFilename = Path.Combine(strFullPathToZENTAVIOMonDllFilename, "ZENTAVIOMonitor.dll");
 
                             if (OptionDevMode)
@@ -500,7 +500,7 @@ namespace ValviRix
 
                                 if (!File.Exists(strFullPathToZENTAVIOMonDllFilename))
                                 {
-                                    strFullPathToZENTAVIOMonDllFilename = Path.GetDirectoryName(strFullPathToIsapiDir);
+                                    strFullPathToZENTAVIOMonDllFilename = Path.GetDirectoryName(strFullPathToIsapiDll);
                                     strFullPathToZENTAVIOMonDllFilename = Path.Combine(strFullPathToZENTAVIOMonDllFilename, "ZENTAVIOMonitor.dll");
                                 }
                             }
@@ -560,7 +560,7 @@ namespace ValviRix
                             // Passing strErrors by ref lets CreateVDir add its own messages to the
                             // same report shown at the end.
                             ret = iisMgr.CreateVDir(txtServer.Text.Trim(), idSiteId, txtVDirName.Text.Trim(),
-                                                    OptionDelete, txtRealFolder.Text.Trim(), strFullPathToIsapiDir,
+                                                    OptionDelete, txtRealFolder.Text.Trim(), strFullPathToIsapiDll,
                                                     bReplaceExistingVirtualDirectory,
                                                     chkRootDir.Checked, chkAnonymousAccess.Checked,
                                                     chkRead.Checked, chkWrite.Checked, chkExecute.Checked,
@@ -646,7 +646,7 @@ namespace ValviRix
                     {
                         // Gives the folder that holds ZENTAVIOIsapi.dll. For example,
                         // "C:\ZENTAVIO\ZENTAVIOIsapi.dll" becomes "C:\ZENTAVIO".
-                        string strPath = Path.GetDirectoryName(strFullPathToIsapiDir);
+                        string strPath = Path.GetDirectoryName(strFullPathToIsapiDll);
                         bool recursive = true;
 
                         String strGrantingSucceeded = "", strGrantingFailed = "", identitystr = null;

@@ -161,7 +161,7 @@ namespace ValviRix
             string sError = string.Empty;
 
             // holds the computed virtual directory name when one is derived from the "/DEV" options
-            string strCustomizationCommand = null;
+            string strComputedVDirName = null;
 
 
             // If there was no error parsing the command line we'll continue with our
@@ -314,9 +314,9 @@ namespace ValviRix
                                 strVDir = "";
                                 foreach (string strSegment in strDotSegments)
                                 {
-                                    string strCamelSegment = System.IO.Path.Combine(System.Environment.CurrentDirectory, strSegment);
-                                    strCamelSegment = System.IO.Path.GetFullPath(strCamelSegment);
-                                    string strSegmentName = System.IO.Path.GetFileName(strCamelSegment);
+                                    string strSegmentPath = System.IO.Path.Combine(System.Environment.CurrentDirectory, strSegment);
+                                    strSegmentPath = System.IO.Path.GetFullPath(strSegmentPath);
+                                    string strSegmentName = System.IO.Path.GetFileName(strSegmentPath);
                                     strVDir += CamelCase(@strSegmentName);
                                 }
                             }
@@ -395,11 +395,11 @@ namespace ValviRix
                             // strDevRuntimeDirectory is a physical path that looks like this...
                             // "C:\gittoauto-builds\Version.12\source\rmc85\zentavio\samples\"
                             string strSearchDirectory = System.IO.Path.GetFullPath(@strDevRuntimeDirectory);
-                            strCustomizationCommand = null;
+                            strComputedVDirName = null;
 
                             // Walks up from the runtime directory toward the drive root until a
                             // folder containing pam\zentavio or rmc85\zentavio with samples\default.srf is
-                            // found; if none is found, strCustomizationCommand stays null.
+                            // found; if none is found, strComputedVDirName stays null.
                             while (!string.IsNullOrEmpty(strSearchDirectory))
                             {
                                 string strTestForDefaultSrf;
@@ -412,7 +412,7 @@ namespace ValviRix
                                     strPDirPathMaybe = System.IO.Path.Combine(strSearchDirectory, @"pam\zentavio");
                                     // For example, a runtime found under C:\src\Trunk with URL
                                     // path "/Dev" gives "TrunkDev".
-                                    strCustomizationCommand = CamelCase(System.IO.Path.GetFileName(strSearchDirectory)) + strVDirPath;
+                                    strComputedVDirName = CamelCase(System.IO.Path.GetFileName(strSearchDirectory)) + strVDirPath;
                                     break;
                                 }
                                 strTestForDefaultSrf 
@@ -421,7 +421,7 @@ namespace ValviRix
                                 {
                                     strPDirPathMaybe = System.IO.Path.Combine(strSearchDirectory, @"rmc85\zentavio");
                                     // GW-SDK SHORTCUT MODE
-                                    strCustomizationCommand = @"/ZENTAVIO" + CamelCase(System.IO.Path.GetFileName(strSearchDirectory)) + strVDirPath;
+                                    strComputedVDirName = @"/ZENTAVIO" + CamelCase(System.IO.Path.GetFileName(strSearchDirectory)) + strVDirPath;
                                     break;
                                 }
 
@@ -434,7 +434,7 @@ namespace ValviRix
                             if (string.IsNullOrEmpty(strVDir))
                             {
                                 // When nothing was found, this sets the name to null.
-                                strVDir = strCustomizationCommand;
+                                strVDir = strComputedVDirName;
                             }
 
                             eMainForm.SetVDirName(strVDir);
@@ -532,10 +532,10 @@ namespace ValviRix
                 return 255;
             }
 
-            if (strCustomizationCommand != null)
+            if (strComputedVDirName != null)
             {
                 // was using the computed virtual directory name?...bump to the 64-bit vdir name
-                if (eMainForm.GetVDirName() == strCustomizationCommand)
+                if (eMainForm.GetVDirName() == strComputedVDirName)
                 {
                     if (AppInfo.CreateDefault64BitPool)
                     {
