@@ -72,13 +72,9 @@ namespace ValviRix
                     while (ienum.MoveNext())
                     {
                         string propertyName = (string)ienum.Current;
-                        PropertyValueCollection valColl = (PropertyValueCollection)pool.Properties[propertyName];
-
-                        string propertyValueString = propertyName + '=';
+                        PropertyValueCollection valColl = pool.Properties[propertyName];
                         foreach (object val in valColl)
                         {
-                            propertyValueString += val.ToString() + ';';
-
                             if (propertyName == "Enable32BitAppOnWin64")
                             {
                                 // A non-boolean value leaves the pool Unknown, so it gets no

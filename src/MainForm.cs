@@ -162,7 +162,7 @@ namespace ValviRix
             foreach (KeyValuePair<string, string[]> kv in this.ListOfWebsites)
             {
                 String[] strings = kv.Value;
-                String strTmpKey = string.Format("{0} - {1}", kv.Key.ToString(), strings[0]);
+                String strTmpKey = string.Format("{0} - {1}", kv.Key, strings[0]);
                 comboWebsite.Items.Add(strTmpKey);
             }
 
@@ -397,7 +397,7 @@ namespace ValviRix
                     }
                     else
                     {
-                        throw new Exception(String.Format("The ZENTAVIO installation directory (the directory that contains ZENTAVIOIsapi.dll) was not specified.", "Xcentrisity ZENTAVIO 12 Configuration"));
+                        throw new Exception("The ZENTAVIO installation directory (the directory that contains ZENTAVIOIsapi.dll) was not specified.");
                     }
                 }
                 else
@@ -872,7 +872,6 @@ namespace ValviRix
             // "C:\ZENTAVIO".
             strPath = Path.GetDirectoryName(strPath);
 
-            System.Windows.Forms.FolderBrowserDialog folderBrowserDialogIsapiDir = new System.Windows.Forms.FolderBrowserDialog();
             this.folderBrowserDialog.SelectedPath = strPath;
             this.folderBrowserDialog.Description = "Select the ZENTAVIO 12 installation directory.  This is normally\r\n" +
                              "\"" + "C:\\Program Files\\Gardavo\\BISv12\\\"." + "\r\n" ;
@@ -966,8 +965,7 @@ namespace ValviRix
         //event handling of New Application Pool button
         private void buttonCreateAppPool_Click(object sender, EventArgs e)
         {
-            NewAppPoolForm newAppPoolForm;
-            newAppPoolForm = new NewAppPoolForm(this.ListOfAppPools);
+            NewAppPoolForm newAppPoolForm = new NewAppPoolForm(this.ListOfAppPools);
 
             if (newAppPoolForm != null)
             {

@@ -317,7 +317,7 @@ namespace ValviRix
                                     string strSegmentPath = System.IO.Path.Combine(System.Environment.CurrentDirectory, strSegment);
                                     strSegmentPath = System.IO.Path.GetFullPath(strSegmentPath);
                                     string strSegmentName = System.IO.Path.GetFileName(strSegmentPath);
-                                    strVDir += CamelCase(@strSegmentName);
+                                    strVDir += CamelCase(strSegmentName);
                                 }
                             }
                             else if (strVDir[0] != '\\' && strVDir[0] != '/')
@@ -394,7 +394,7 @@ namespace ValviRix
 
                             // strDevRuntimeDirectory is a physical path that looks like this...
                             // "C:\gittoauto-builds\Version.12\source\rmc85\zentavio\samples\"
-                            string strSearchDirectory = System.IO.Path.GetFullPath(@strDevRuntimeDirectory);
+                            string strSearchDirectory = System.IO.Path.GetFullPath(strDevRuntimeDirectory);
                             strComputedVDirName = null;
 
                             // Walks up from the runtime directory toward the drive root until a
@@ -441,7 +441,7 @@ namespace ValviRix
 
                             // we need to chop off the leading backslashes as
                             // "SetRealFolder()" will do a "Path.Combine".
-                            eMainForm.StrCmdLineIsapiPath = System.IO.Path.GetFullPath(@strDevRuntimeDirectory);
+                            eMainForm.StrCmdLineIsapiPath = System.IO.Path.GetFullPath(strDevRuntimeDirectory);
                             // When nothing was found, strPDirPathMaybe is "" and the physical
                             // folder is set from an empty string.
                             eMainForm.SetRealFolder(strPDirPathMaybe.TrimStart(new char[] { '\\' }));
@@ -454,7 +454,7 @@ namespace ValviRix
                                 string data = "SET ZENTAVIO_VDIR_PATH=" + strVDir + "\r\n";
                                 try
                                 {
-                                    System.IO.File.WriteAllText(@strVDirPathSetFilePath, data);
+                                    System.IO.File.WriteAllText(strVDirPathSetFilePath, data);
                                 }
                                 catch (Exception e)
                                 {
@@ -526,7 +526,7 @@ namespace ValviRix
 
             if (sError.Length != 0)
             {
-                System.Windows.Forms.MessageBox.Show(sError.ToString(),"Syrolin ZENTAVIO 12 Configuration",
+                System.Windows.Forms.MessageBox.Show(sError,"Syrolin ZENTAVIO 12 Configuration",
                     MessageBoxButtons.OK,MessageBoxIcon.Error,MessageBoxDefaultButton.Button1);
                 // 255 tells a calling process the command line was rejected.
                 return 255;
@@ -545,7 +545,7 @@ namespace ValviRix
             }
 
             // Show the dialog
-            Application.Run((Form)eMainForm);
+            Application.Run(eMainForm);
 
             return 0;
         }
@@ -667,9 +667,6 @@ namespace ValviRix
                 // e.g. different spacing, double vs single vs no quotes -- so we take the entire thing
                 string strCmdLine = System.Environment.CommandLine;
 
-                // current directory is all as passed in; parsing has no effect, e.g. double vs single vs no quotes
-                string strBase = System.Environment.CurrentDirectory;
-
                 // work out the "re-invocation" command line by removing the executable name,
                 // which comes at the start of the command line string; either quoted or
                 // unquoted; check for quote and then use correct place end-of-filename
@@ -772,7 +769,7 @@ namespace ValviRix
             List<string> lsArgs = new List<string>();
 
             // first trim any leading spaces
-            string strInArgsParsing = cmdLine.TrimStart(new char[] { } );
+            string strInArgsParsing = cmdLine.TrimStart();
 
             while (strInArgsParsing != "")
             {
@@ -790,7 +787,7 @@ namespace ValviRix
                     strTemp = strInArgsParsing.Substring(1, sPos - 1);
 
                     // advance past the terminating quote if it is present
-                    strInArgsParsing = strInArgsParsing.Substring(sPos + 1).TrimStart(new char[] { });
+                    strInArgsParsing = strInArgsParsing.Substring(sPos + 1).TrimStart();
                 }
                 else if (strInArgsParsing[0] == '\'')
                 {
@@ -801,7 +798,7 @@ namespace ValviRix
                         sPos = strInArgsParsing.Length - 1;
                     }
                     strTemp = strInArgsParsing.Substring(1, sPos - 1);
-                    strInArgsParsing = strInArgsParsing.Substring(sPos + 1).TrimStart(new char[] { });
+                    strInArgsParsing = strInArgsParsing.Substring(sPos + 1).TrimStart();
                 }
                 else
                 {
@@ -812,7 +809,7 @@ namespace ValviRix
                         sPos = strInArgsParsing.Length;
                     }
                     strTemp = strInArgsParsing.Substring(0, sPos);
-                    strInArgsParsing = strInArgsParsing.Substring(sPos).TrimStart(new char[] { });
+                    strInArgsParsing = strInArgsParsing.Substring(sPos).TrimStart();
                 }
                 lsArgs.Add(strTemp);
             }
