@@ -6,7 +6,7 @@ using Xunit;
 namespace ValviRix.Tests
 {
     /// <summary>
-    /// The rules of the IIS layer and the pool list that the jobs rest on.
+    /// The rules of the IIS layer and of the pool list.
     /// </summary>
     public class IISManagerTests
     {
